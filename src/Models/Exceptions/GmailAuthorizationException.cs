@@ -1,0 +1,17 @@
+using System;
+
+namespace PogoLT.Models.Exceptions
+{
+    /// <summary>
+    /// They're all different, so I'm just going to use the Microsoft standards and throw this for all,
+    /// because there's not enough time to do an exception mannual by Google.
+    /// </summary>
+    [Serializable]
+    public class GmailAuthorizationException : Exception
+    {
+        public GmailAuthorizationException(string message)
+            : base(String.Format(message))
+        {
+        }
+    }
+}

@@ -1,0 +1,26 @@
+using System;
+using PogoLITE;
+using Serilog;
+using Serilog.Events;
+
+namespace PogoLITE.Helpers
+{
+    class Logger
+    {
+        private readonly string LOG_TEMPLATE = "{Timestamp:yyyy-MM-dd HH:mm:ss.fff zzz} [{Level}] {Message}{NewLine}{Exception}";
+        private string appDataPath = AppDataFolder.appDataFolderPath;
+        public Logger() {
+            
+                Log.Logger = new LoggerConfiguration()
+                .MinimumLevel.Verbose()
+                
+                    .WriteTo.Console(outputTemplate: LOG_TEMPLATE)
+                    .WriteTo.RollingFile(appDataPath + "\\log-{Date}.txt",
+                        outputTemplate: LOG_TEMPLATE,
+                        fileSizeLimitBytes: 1073741824, retainedFileCountLimit:16)
+                    .WriteTo.Console(restrictedToMinimumLevel: LogEventLevel.Information, outputTemplate: "[{Timestamp:HH:mm:ss} {Level:u3}] {Message:lj}{NewLine}{Exception}")
+                    .CreateLogger();
+              
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace PogoLT.Enums
+{
+    public class Protocol
+    {
+        public enum Name
+        {
+            IMAP,
+            GMAILAPI
+        }
+    }
+}

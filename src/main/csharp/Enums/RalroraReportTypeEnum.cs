@@ -1,0 +1,12 @@
+namespace PogoLT.Enums
+{
+    public class RalroraReportTypeEnum
+    {
+        public enum Name
+        {
+            UNKNOWN,
+            AUTOMATED,
+            MANUAL
+        }
+    }
+}
