@@ -1,6 +1,5 @@
 using PogoLITE.Lib;
 using PogoLITE.Models;
-using PogoLITE.Models.Enums;
 using PogoLT.Models.Email;
 using System;
 using System.Collections.Generic;

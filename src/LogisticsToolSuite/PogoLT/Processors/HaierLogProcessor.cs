@@ -1,7 +1,6 @@
 using PogoLITE.Models.Parsing;
 using PogoLITE.Models.Parsing.Haier;
 using PogoLITE.Models.Processing.Common;
-using PogoLITE.Models.Reports;
 using System;
 using System.Collections.Generic;
 using System.Linq;

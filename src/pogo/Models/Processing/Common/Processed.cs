@@ -21,7 +21,7 @@ namespace PogoLITE.Models.Processing.Common
         public double AlarmTimeMinutes { get; set; }
         public double OutOfSpecButNotAlarmingMinutes { get; set; }
         public double DataErrorMinutes { get; set; }
-        public int DaysInMinutes { get; set; }
+        public double DaysInMinutes { get; set; }
         public bool IsDataError { get; set; }
         public double DurationOutOfRangesMinutes { get; set; }
 

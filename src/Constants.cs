@@ -1,0 +1,7 @@
+namespace PogoLITE
+{
+    public class Constants
+    {
+        public const int MINUTES_IN_DAY = 1440;
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace PogoLITE.Models.Exceptions
+{
+    [Serializable]
+    public class AttachmentDownloadException : Exception
+    {
+        public AttachmentDownloadException(string message)
+            : base(String.Format(message))
+        {
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace PogoLITE.Models.Exceptions
+{
+    [Serializable]
+    public class ParsingException : Exception
+    {
+        public ParsingException(string message)
+            : base(String.Format(message))
+        {
+        }
+    }
+}
