@@ -46,7 +46,7 @@ namespace PogoLITE.Helpers
             
                 if (text != null && reportPath != null && reportFileName != null)
                 {
-                    var fullPath = reportPath + "\\" + reportFileName;
+                    var fullPath = Path.Combine(reportPath, reportFileName);
                     File.WriteAllText(fullPath, text);
                 }
             }
@@ -69,7 +69,7 @@ namespace PogoLITE.Helpers
                 {
                     if (bytes.Length > 0)
                     {
-                        fullPath = reportPath + "\\" + reportFileName;
+                        fullPath = Path.Combine(reportPath, reportFileName);
                         File.WriteAllBytes(fullPath, bytes);
                     }
                 }

@@ -15,7 +15,7 @@ namespace PogoLITE.Helpers
                 .MinimumLevel.Verbose()
                 
                     .WriteTo.Console(outputTemplate: LOG_TEMPLATE)
-                    .WriteTo.RollingFile(appDataPath + "\\log-{Date}.txt",
+                    .WriteTo.RollingFile(System.IO.Path.Combine(appDataPath, "log-{Date}.txt"),
                         outputTemplate: LOG_TEMPLATE,
                         fileSizeLimitBytes: 1073741824, retainedFileCountLimit:16)
                     .WriteTo.Console(restrictedToMinimumLevel: LogEventLevel.Information, outputTemplate: "[{Timestamp:HH:mm:ss} {Level:u3}] {Message:lj}{NewLine}{Exception}")

@@ -285,8 +285,12 @@ namespace PogoLITE.Parsers
                 }
             } else if (OS == null && OSVersion != null)
             {
-                parsedReportsData.SenderReportsStats[senderEmailAddress].OSVersion
-                    .Add("Unknown " +OSVersion);
+                if (parsedReportsData.SenderReportsStats[senderEmailAddress].OSVersion
+                    .Contains("Unknown " + OSVersion) == false)
+                {
+                    parsedReportsData.SenderReportsStats[senderEmailAddress].OSVersion
+                        .Add("Unknown " +OSVersion);
+                }
             }
 
             return parsedReportsData;

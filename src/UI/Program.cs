@@ -22,6 +22,7 @@ namespace PogoLT.UI
             CommonLogParser.Initialize();
             FridgeTag2LogParser.Initialize();
             MetaFridgeLogParser.Initialize();
+            HaierLogParser.Initialize();
             EmailBodyTextParser.Initialize();
 
             ProductInfo productInfo = Helper.GetProductInfo(null, null);

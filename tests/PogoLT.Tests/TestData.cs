@@ -1,7 +1,11 @@
+using MimeKit;
+using PogoLITE.Models;
 using PogoLITE.Parsers;
+using PogoLT.Models.Email;
 using PogoLT.Parsers;
 using System;
 using System.IO;
+using System.Linq;
 
 namespace PogoLT.Tests
 {
@@ -15,11 +19,40 @@ namespace PogoLT.Tests
             CommonLogParser.Initialize();
             FridgeTag2LogParser.Initialize();
             MetaFridgeLogParser.Initialize();
+            HaierLogParser.Initialize();
             EmailBodyTextParser.Initialize();
         }
 
         public static string Path(string name) => System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", name);
 
         public static string Read(string name) => File.ReadAllText(Path(name));
+
+        /// <summary>
+        /// The report emails that the search of the job (subject "Ralrora Report", November 2026) returns.
+        /// </summary>
+        public static readonly string[] ReportEmails = { "r1-ft2-kuje", "r2-ft2-kuje-moved", "r3-cfd50-gwagwa",
+            "r4-haier-gwagwa", "r5-bodytext-bwari", "r6-manual-bwari", "r7-unparseable-karu" };
+
+        /// <summary>
+        /// A sample email as the downloaders hand it on: the wrapper with its attachments' text, and the body text.
+        /// </summary>
+        public static Tuple<MailMessageWrapper, string> LoadEmail(string name)
+        {
+            MimeMessage message = MimeMessage.Load(Path(name + ".eml"));
+            MailMessageWrapper mail = new MailMessageWrapper();
+            mail.SenderEmailAddress = message.From.Mailboxes.First().Address;
+            mail.Subject = message.Subject;
+            mail.ReceiveDate = message.Date.UtcDateTime;
+            foreach (MimePart part in message.Attachments.OfType<MimePart>())
+            {
+                using (var stream = new MemoryStream())
+                {
+                    part.Content.DecodeTo(stream);
+                    mail.Attachs.Add(new MessageAttachmentWrapper { FileName = part.FileName.ToLower(),
+                        ContentText = System.Text.Encoding.UTF8.GetString(stream.ToArray()) });
+                }
+            }
+            return Tuple.Create(mail, message.TextBody);
+        }
     }
 }

@@ -212,6 +212,25 @@ namespace PogoLITE.Helpers
             return s;
         }
         
+        /// <summary>
+        /// Writes the Excel workbook: a Summary sheet, the manual reports and the report senders
+        /// </summary>
+        public static byte[] CreateExcelReport(SummaryReportStats srd, ParsedReportsData prd, ProductInfo productInfo)
+        {
+            using (ExcelPackage package = new ExcelPackage())
+            {
+                ExcelWorksheet summary = package.Workbook.Worksheets.Add("Summary");
+                foreach (KeyValuePair<string, string> cell in GetReportMetadataAsDictionary(srd, prd, productInfo))
+                {
+                    string[] columnRow = cell.Key.Split(',');
+                    summary.Cells[columnRow[0] + columnRow[1]].Value = cell.Value;
+                }
+                package.Workbook.Worksheets.Add("Manual Reports").Cells["A1"].LoadFromDataTable(GetManualReportDataTable(srd, prd), true);
+                package.Workbook.Worksheets.Add("Report Senders").Cells["A1"].LoadFromDataTable(GetSenderReportDataTable(srd, prd), true);
+                return package.GetAsByteArray();
+            }
+        }
+
         public static int GetRowNumber(ExcelWorksheet ws, string sn, int snCol)
         {
             int startRow = ws.Dimension.Start.Row;

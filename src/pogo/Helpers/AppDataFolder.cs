@@ -15,6 +15,6 @@ namespace PogoLITE.Helpers
         }
 
 
-        private static readonly string APP_DATA_FOLDER_PATH =  Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) +"\\pogolt\\";
+        private static readonly string APP_DATA_FOLDER_PATH =  Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "pogolt");
     }
 }

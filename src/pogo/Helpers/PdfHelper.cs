@@ -85,12 +85,13 @@ namespace PogoLITE.Helpers
 
             // Create a new MigraDoc document
             Document document = new Document();
+            document.Styles["Normal"].Font.Name = "DejaVu Sans";
           
 
 
             Section section = document.AddSection();
             section.PageSetup.Orientation = Orientation.Landscape;
-            var imagePath = AppDomain.CurrentDomain.BaseDirectory + @"\Assets\pogoLT-desktop-red.png";
+            var imagePath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Assets", "pogoLT-desktop-red.png");
 
 
 

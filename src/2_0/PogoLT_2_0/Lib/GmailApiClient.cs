@@ -309,13 +309,13 @@ namespace PogoLT.Lib
         /// <returns></returns>
         public static string GetCredentialsFullFilePath()
         {
-            return AppDomain.CurrentDomain.BaseDirectory + "Config\\credentials.json";
+            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Config", "credentials.json");
         }
 
 
         public static string GetTokenJsonFolderPath()
         {
-            return AppDataFolder.appDataFolderPath + "token.json";
+            return Path.Combine(AppDataFolder.appDataFolderPath, "token.json");
 
         }
 
