@@ -1,8 +1,15 @@
 using PogoLITE.Helpers;
+using PogoLITE.Lib;
+using PogoLITE.Models;
 using PogoLITE.Parsers;
+using PogoLT.Enums;
 using PogoLT.Models.App;
+using PogoLT.Models.Email;
 using PogoLT.Parsers;
+using PogoLT.Processors;
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 
 namespace PogoLT.UI
 {
@@ -27,8 +34,75 @@ namespace PogoLT.UI
 
             ProductInfo productInfo = Helper.GetProductInfo(null, null);
             Console.WriteLine(productInfo.DisplayVersion);
+            return Run(args);
+        }
+
+        /// <summary>
+        /// Runs the command that the arguments name; prints the usage when they name none.
+        /// </summary>
+        public static int Run(string[] args)
+        {
+            Protocol.Name protocol;
+            if (args.Length > 0 && Enum.TryParse(args[0], true, out protocol) && protocol == Protocol.Name.IMAP)
+            {
+                return RunImap(args);
+            }
             Console.WriteLine(Usage);
             return 1;
+        }
+
+        private static int RunImap(string[] args)
+        {
+            DateTime start, end;
+            if (args.Length < 7 || !TryParseDate(args[5], out start) || !TryParseDate(args[6], out end))
+            {
+                Console.WriteLine(Usage);
+                return 1;
+            }
+
+            try
+            {
+                EmailClient.InitializeClient(args[1], args[2], args[3]);
+                List<MinimalEmailMessage> emails = EmailClient.GetMailList(start, end, args[4]);
+                Console.WriteLine("Signed in to " + args[1] + " as " + args[2] + ": " + emails.Count + " report e-mails found");
+
+                ReportJobProcessor job = new ReportJobProcessor(args[2], start, end);
+                job.OverallReportStatsProcessor.AddUidsToDownload(emails);
+                foreach (MinimalEmailMessage email in emails)
+                {
+                    Tuple<string, MailMessageWrapper> downloaded = EmailClient.DownloadMailMessageBodyTextAndAttachments(email);
+                    job.AddReportEmail(downloaded.Item1, downloaded.Item2, EmailClient.DownloadMailMessageBodyText(email));
+                }
+                return WriteReports(job, args.Length > 7 ? args[7] : Helper.GetDownloadPath());
+            }
+            catch (Exception e)
+            {
+                Console.Error.WriteLine(e.Message);
+                return 2;
+            }
+        }
+
+        private static int WriteReports(ReportJobProcessor job, string reportFolder)
+        {
+            SummaryReportStats srd = job.Run();
+            foreach (string path in job.WriteReports(reportFolder))
+            {
+                Console.WriteLine("Report written: " + path);
+            }
+            Console.WriteLine("Reports received: " + srd.TotalNumberReportsReceived + ", with 30 DTR data: " + srd.TotalNumberReports30DTR
+                + ", manual: " + job.ParsedReportsData.ManualReportData.Count + ", invalid: " + srd.TotalNumberReportsFailed);
+            Console.WriteLine("Unique loggers: " + srd.TotalNumberUniqueLoggers + ", with alarms: " + srd.TotalNumberUniqueLoggersWithAlarms
+                + ", moved: " + srd.TotalMovedReports);
+            Console.WriteLine("Safe time: " + (srd.InSpecTimePercentRounded * 100).ToString("##0.0") + "%, excursion (alarm state): "
+                + (srd.AlarmPercentRounded * 100).ToString("##0.0") + "%, excursion (no alarms): "
+                + (srd.OutOfSpecButNotAlarmingPercentRounded * 100).ToString("##0.0") + "%, data error: "
+                + (srd.DataErrorPercentRounded * 100).ToString("##0.0") + "%");
+            return 0;
+        }
+
+        private static bool TryParseDate(string s, out DateTime date)
+        {
+            return DateTime.TryParseExact(s, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out date);
         }
     }
 }

@@ -4,8 +4,12 @@ using PogoLITE.Parsers;
 using PogoLT.Models.Email;
 using PogoLT.Parsers;
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+
+// The program's state is static (parser maps, mail clients, the overall stats): one test at a time
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
 namespace PogoLT.Tests
 {
@@ -26,6 +30,41 @@ namespace PogoLT.Tests
         public static string Path(string name) => System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", name);
 
         public static string Read(string name) => File.ReadAllText(Path(name));
+
+        /// <summary>
+        /// Runs the start's command in this process and returns its exit code, what it printed, its error output
+        /// and the reports it wrote (Summary JSON, Advanced zip, workbook, PDF).
+        /// </summary>
+        public static Tuple<int, string, string, List<string>> RunCommand(params string[] args)
+        {
+            string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "pogolt-" + Guid.NewGuid());
+            StringWriter output = new StringWriter(), error = new StringWriter();
+            TextWriter stdout = Console.Out, stderr = Console.Error;
+            Console.SetOut(output);
+            Console.SetError(error);
+            int code;
+            try
+            {
+                code = UI.Program.Run(args.Select(a => a == "{folder}" ? folder : a).ToArray());
+            }
+            finally
+            {
+                Console.SetOut(stdout);
+                Console.SetError(stderr);
+            }
+            string[] order = { ".json", ".zip", ".xlsx", ".pdf" };
+            List<string> reports = Directory.Exists(folder)
+                ? Directory.GetFiles(folder).OrderBy(p => Array.IndexOf(order, System.IO.Path.GetExtension(p))).ToList()
+                : new List<string>();
+            return Tuple.Create(code, output.ToString(), error.ToString(), reports);
+        }
+
+        public static string Setting(string name)
+        {
+            string value = Environment.GetEnvironmentVariable(name);
+            Xunit.Assert.True(value != null, name + " is not set: run the tests through stubs/run.sh");
+            return value;
+        }
 
         /// <summary>
         /// The report emails that the search of the job (subject "Ralrora Report", November 2026) returns.
