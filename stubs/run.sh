@@ -1,14 +1,21 @@
 #!/bin/sh
 # Runs COMMAND... beside the servers it talks to, started for this run only and stopped after it:
-# Debian's dovecot-imapd as the IMAP mailbox (user reports@pogo.example, the sample e-mails of
-# tests/data in its Maildir), with a self-signed certificate for localhost that Mono trusts for this
-# run only. Installs nothing (.ci/run and README say what to install).
+# - Debian's dovecot-imapd as the IMAP mailbox (user reports@pogo.example, the sample e-mails of
+#   tests/data in its Maildir), with a self-signed certificate for localhost that Mono trusts for this
+#   run only;
+# - the update service's stand-in on 127.0.0.1:8477 (App.config's AppUpdateUri), offering version
+#   $POGOLT_UPDATE_VERSION (default 2.0.0.0, this version: no update).
+# Installs nothing (.ci/run and README say what to install).
 #   stubs/run.sh dotnet test PogoLT.slnx
 #   stubs/run.sh mono src/bin/Debug/net48/PogoLT.exe imap localhost reports@pogo.example pogo-imap-pass "Ralrora Report" 2026-11-01 2026-11-30 reports
 set -e
 ROOT=$(cd "$(dirname "$0")/.." && pwd)
 T=$(mktemp -d) && chmod 755 "$T"
-trap 'dovecot -c "$T/dovecot.conf" stop 2>/dev/null; rm -rf "$T"' EXIT
+PIDS=
+trap 'kill $PIDS 2>/dev/null; dovecot -c "$T/dovecot.conf" stop 2>/dev/null; rm -rf "$T"' EXIT
+wait_for_port() {
+    until python3 -c "import socket; socket.create_connection(('127.0.0.1', $1))" 2>/dev/null; do sleep 0.2; done
+}
 export POGOLT_IMAP_SERVER=localhost POGOLT_IMAP_USER=reports@pogo.example POGOLT_IMAP_PASSWORD=pogo-imap-pass
 
 # Mono trusts certificates from this folder's store for this run only; app data (log, tokens) lives here too
@@ -55,6 +62,12 @@ service imap-login {
 }
 CONF
 dovecot -c "$T/dovecot.conf"
+
+# Update service
+python3 "$ROOT/stubs/update-standin/server.py" --port 8477 --version "${POGOLT_UPDATE_VERSION:-2.0.0.0}" \
+    --uri https://updates.pogo.example/pogolt/PogoLT.application > "$T/update.log" 2>&1 &
+PIDS="$PIDS $!"
+wait_for_port 8477
 
 cd "$ROOT"
 "$@"

@@ -34,7 +34,31 @@ namespace PogoLT.UI
 
             ProductInfo productInfo = Helper.GetProductInfo(null, null);
             Console.WriteLine(productInfo.DisplayVersion);
+            CheckForUpdate(productInfo);
             return Run(args);
+        }
+
+        /// <summary>
+        /// Asks the update service for a newer version and prints it and its installer; goes on when it cannot be reached.
+        /// </summary>
+        public static ProductInfo CheckForUpdate(ProductInfo productInfo)
+        {
+            try
+            {
+                AppUpdateResponse response = Helper.CheckAvailableVersion(productInfo.Version).Result;
+                if (response != null && response.responseCode == "311")
+                {
+                    ProductInfo update = Helper.GetProductInfo(response.version, response.uri);
+                    Console.WriteLine(update.DisplayUpdateVersion);
+                    Console.WriteLine(update.UpdateUri);
+                    return update;
+                }
+            }
+            catch (Exception e)
+            {
+                Helper.PrintExceptionToLog(e, "Unable to check the update service for a newer version");
+            }
+            return productInfo;
         }
 
         /// <summary>

@@ -15,8 +15,11 @@ namespace PogoLT.Tests
 {
     public class ReportJobTests
     {
-        private static ReportJobProcessor NewJob() =>
-            new ReportJobProcessor("reports@pogo.example", new DateTime(2026, 11, 1), new DateTime(2026, 11, 30));
+        private static ReportJobProcessor NewJob()
+        {
+            TestData.Initialize();
+            return new ReportJobProcessor("reports@pogo.example", new DateTime(2026, 11, 1), new DateTime(2026, 11, 30));
+        }
 
         [Fact]
         public void WritesTheFourReportsFromTheSampleEmails()

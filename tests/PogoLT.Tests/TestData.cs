@@ -14,12 +14,19 @@ using System.Linq;
 namespace PogoLT.Tests
 {
     /// <summary>
-    /// The parsers' maps, initialised once per test run as the start does, and the files under tests/data.
+    /// The parsers' maps, initialised once per test run as the start does, the files under tests/data, and the start's commands.
     /// </summary>
     static class TestData
     {
-        static TestData()
+        private static bool initialized;
+
+        public static void Initialize()
         {
+            if (initialized)
+            {
+                return;
+            }
+            initialized = true;
             CommonLogParser.Initialize();
             FridgeTag2LogParser.Initialize();
             MetaFridgeLogParser.Initialize();
@@ -29,7 +36,11 @@ namespace PogoLT.Tests
 
         public static string Path(string name) => System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", name);
 
-        public static string Read(string name) => File.ReadAllText(Path(name));
+        public static string Read(string name)
+        {
+            Initialize();
+            return File.ReadAllText(Path(name));
+        }
 
         /// <summary>
         /// Runs the start's command in this process and returns its exit code, what it printed, its error output
@@ -38,6 +49,7 @@ namespace PogoLT.Tests
         public static Tuple<int, string, string, List<string>> RunCommand(params string[] args)
         {
             string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "pogolt-" + Guid.NewGuid());
+            Initialize();
             StringWriter output = new StringWriter(), error = new StringWriter();
             TextWriter stdout = Console.Out, stderr = Console.Error;
             Console.SetOut(output);
@@ -77,6 +89,7 @@ namespace PogoLT.Tests
         /// </summary>
         public static Tuple<MailMessageWrapper, string> LoadEmail(string name)
         {
+            Initialize();
             MimeMessage message = MimeMessage.Load(Path(name + ".eml"));
             MailMessageWrapper mail = new MailMessageWrapper();
             mail.SenderEmailAddress = message.From.Mailboxes.First().Address;
