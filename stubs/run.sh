@@ -3,6 +3,11 @@
 # - Debian's dovecot-imapd as the IMAP mailbox (user reports@pogo.example, the sample e-mails of
 #   tests/data in its Maildir), with a self-signed certificate for localhost that Mono trusts for this
 #   run only;
+# - the Google stand-in (stubs/google-standin) on 127.0.0.1:443 for Google's sign-in and Gmail hosts,
+#   which the command sees mapped to 127.0.0.1 through a hosts file bind-mounted over /etc/hosts in
+#   its own mount namespace, with a certificate from a CA made for this run that Mono trusts for this
+#   run only; the Gmail user reports@pogo.example holds the same sample e-mails, and the app's token
+#   folder holds an expired token with a refresh token, as an earlier consent would have left it;
 # - the update service's stand-in on 127.0.0.1:8477 (App.config's AppUpdateUri), offering version
 #   $POGOLT_UPDATE_VERSION (default 2.0.0.0, this version: no update).
 # Installs nothing (.ci/run and README say what to install).
@@ -17,12 +22,20 @@ wait_for_port() {
     until python3 -c "import socket; socket.create_connection(('127.0.0.1', $1))" 2>/dev/null; do sleep 0.2; done
 }
 export POGOLT_IMAP_SERVER=localhost POGOLT_IMAP_USER=reports@pogo.example POGOLT_IMAP_PASSWORD=pogo-imap-pass
+export POGOLT_GMAIL_USER=reports@pogo.example
 
 # Mono trusts certificates from this folder's store for this run only; app data (log, tokens) lives here too
 export XDG_CONFIG_HOME="$T/config" XDG_DATA_HOME="$T/data"
+GOOGLE_HOSTS="accounts.google.com oauth2.googleapis.com www.googleapis.com gmail.googleapis.com"
 openssl req -x509 -newkey rsa:2048 -nodes -days 2 -subj /CN=localhost -addext subjectAltName=DNS:localhost \
     -keyout "$T/key.pem" -out "$T/cert.pem" 2>/dev/null
-cert-sync --quiet --user "$T/cert.pem"
+openssl req -x509 -newkey rsa:2048 -nodes -days 2 -subj "/CN=Pogo LT run CA" -keyout "$T/ca.key" -out "$T/ca.pem" 2>/dev/null
+openssl req -newkey rsa:2048 -nodes -subj /CN=accounts.google.com -keyout "$T/google.key" -out "$T/google.csr" 2>/dev/null
+echo "subjectAltName=DNS:$(echo $GOOGLE_HOSTS | sed 's/ /,DNS:/g')" > "$T/google.ext"
+openssl x509 -req -in "$T/google.csr" -CA "$T/ca.pem" -CAkey "$T/ca.key" -CAcreateserial -days 2 \
+    -extfile "$T/google.ext" -out "$T/google.pem" 2>/dev/null
+cat "$T/cert.pem" "$T/ca.pem" > "$T/trust.pem"
+cert-sync --quiet --user "$T/trust.pem"
 
 # IMAP: dovecot with its own config, one user, the sample e-mails as delivered mail
 MAILDIR="$T/mail/$POGOLT_IMAP_USER/Maildir"
@@ -63,6 +76,19 @@ service imap-login {
 CONF
 dovecot -c "$T/dovecot.conf"
 
+# Google: the stand-in, the hosts file, and the token of an earlier consent (expired: it is refreshed)
+REFRESH_TOKEN="1//standin-seed-$(od -An -N12 -tx1 /dev/urandom | tr -d ' \n')"
+python3 "$ROOT/stubs/google-standin/server.py" --cert "$T/google.pem" --key "$T/google.key" --mail-dir "$ROOT/tests/data" \
+    --user "$POGOLT_GMAIL_USER" --refresh-token "$REFRESH_TOKEN" > "$T/google.log" 2>&1 &
+PIDS="$PIDS $!"
+cp /etc/hosts "$T/hosts" && echo "127.0.0.1 $GOOGLE_HOSTS" >> "$T/hosts"
+mkdir -p "$XDG_DATA_HOME/pogolt/token.json"
+cat > "$XDG_DATA_HOME/pogolt/token.json/Google.Apis.Auth.OAuth2.Responses.TokenResponse-user" <<TOKEN
+{"access_token":"ya29.expired","token_type":"Bearer","expires_in":3599,"refresh_token":"$REFRESH_TOKEN",
+ "scope":"https://www.googleapis.com/auth/gmail.readonly","Issued":"2026-01-01T00:00:00Z","IssuedUtc":"2026-01-01T00:00:00Z"}
+TOKEN
+wait_for_port 443
+
 # Update service
 python3 "$ROOT/stubs/update-standin/server.py" --port 8477 --version "${POGOLT_UPDATE_VERSION:-2.0.0.0}" \
     --uri https://updates.pogo.example/pogolt/PogoLT.application > "$T/update.log" 2>&1 &
@@ -70,4 +96,4 @@ PIDS="$PIDS $!"
 wait_for_port 8477
 
 cd "$ROOT"
-"$@"
+unshare -m sh -c 'mount --bind "$0" /etc/hosts && exec "$@"' "$T/hosts" "$@"

@@ -3,13 +3,17 @@ using PogoLITE.Lib;
 using PogoLITE.Models;
 using PogoLITE.Parsers;
 using PogoLT.Enums;
+using PogoLT.Lib;
+using PogoLT.Models;
 using PogoLT.Models.App;
 using PogoLT.Models.Email;
+using PogoLT.Models.Login;
 using PogoLT.Parsers;
 using PogoLT.Processors;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Threading;
 
 namespace PogoLT.UI
 {
@@ -67,9 +71,13 @@ namespace PogoLT.UI
         public static int Run(string[] args)
         {
             Protocol.Name protocol;
-            if (args.Length > 0 && Enum.TryParse(args[0], true, out protocol) && protocol == Protocol.Name.IMAP)
+            if (args.Length == 1 && args[0] == "gmailapi-signout")
             {
-                return RunImap(args);
+                return RunGmailApiSignOut();
+            }
+            if (args.Length > 0 && Enum.TryParse(args[0], true, out protocol))
+            {
+                return protocol == Protocol.Name.IMAP ? RunImap(args) : RunGmailApi(args);
             }
             Console.WriteLine(Usage);
             return 1;
@@ -103,6 +111,80 @@ namespace PogoLT.UI
             {
                 Console.Error.WriteLine(e.Message);
                 return 2;
+            }
+        }
+
+        private static int RunGmailApi(string[] args)
+        {
+            DateTime start, end;
+            if (args.Length < 4 || !TryParseDate(args[2], out start) || !TryParseDate(args[3], out end))
+            {
+                Console.WriteLine(Usage);
+                return 1;
+            }
+
+            try
+            {
+                UserLoginResult login = GmailApiClient.InitializeClient();
+                Console.WriteLine("Signed in to Gmail as " + login.userProfile.emailAddress);
+                List<MinimalEmailMessage> emails = GmailApiClient.GetMailList(start, end, args[1]);
+                Console.WriteLine(emails.Count + " report e-mails found");
+
+                ReportJobProcessor job = new ReportJobProcessor(login.userProfile.emailAddress, start, end);
+                job.OverallReportStatsProcessor.AddUidsToDownload(emails);
+                DownloadTaskResult result = GmailApiClient.DownloadEmailAttachments(1, new ConsoleProgress(emails.Count),
+                    emails, CancellationToken.None).Result;
+                if (result.Name != DownloadResult.Name.SUCCESS)
+                {
+                    Console.Error.WriteLine("The download stopped: " + result.Name);
+                    return 2;
+                }
+                foreach (Tuple<string, MailMessageWrapper> downloaded in result.DownloadedEmails)
+                {
+                    job.AddReportEmail(downloaded.Item1, downloaded.Item2, GmailApiClient.DownloadEmailBodyText(downloaded.Item2.MinimalEmailMessage));
+                }
+                return WriteReports(job, args.Length > 4 ? args[4] : Helper.GetDownloadPath());
+            }
+            catch (Exception e)
+            {
+                Console.Error.WriteLine(Helper.GetInnerMostException(e).Message);
+                return 2;
+            }
+        }
+
+        private static int RunGmailApiSignOut()
+        {
+            try
+            {
+                UserLoginResult login = GmailApiClient.InitializeClient();
+                GmailApiClient.RevokeAccessToken();
+                Console.WriteLine("Signed out of Gmail (" + login.userProfile.emailAddress + ")");
+                return 0;
+            }
+            catch (Exception e)
+            {
+                Console.Error.WriteLine(Helper.GetInnerMostException(e).Message);
+                return 2;
+            }
+        }
+
+        /// <summary>
+        /// Prints the download task's progress: one report per e-mail downloaded.
+        /// </summary>
+        private class ConsoleProgress : IProgress<int>
+        {
+            private readonly int total;
+            private int done;
+
+            public ConsoleProgress(int total)
+            {
+                this.total = total;
+            }
+
+            public void Report(int value)
+            {
+                done += value;
+                Console.WriteLine("Downloaded " + done + " of " + total + " e-mails");
             }
         }
 
