@@ -3,6 +3,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Http;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace PogoLT.Tests
@@ -14,7 +15,7 @@ namespace PogoLT.Tests
     public class GmailTests
     {
         [Fact]
-        public void SignsInSearchesDownloadsWritesTheReportsAndSignsOut()
+        public async Task SignsInSearchesDownloadsWritesTheReportsAndSignsOut()
         {
             var run = TestData.RunCommand("gmailapi", "Ralrora Report", "2026-11-01", "2026-11-30", "{folder}");
 
@@ -35,8 +36,8 @@ namespace PogoLT.Tests
             Assert.False(File.Exists(tokenFile));
             using (HttpClient client = new HttpClient())
             {
-                Assert.Equal(HttpStatusCode.Unauthorized, client.GetAsync(
-                    "https://www.googleapis.com/gmail/v1/users/me/profile?access_token=" + accessToken).Result.StatusCode);
+                HttpResponseMessage profile = await client.GetAsync("https://www.googleapis.com/gmail/v1/users/me/profile?access_token=" + accessToken);
+                Assert.Equal(HttpStatusCode.Unauthorized, profile.StatusCode);
             }
         }
     }
