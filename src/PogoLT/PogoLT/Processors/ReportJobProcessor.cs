@@ -63,7 +63,6 @@ namespace PogoLT.Processors
                         ReportMetaData reportMetaData = JsonConvert.DeserializeObject<ReportMetaData>(attachment.ContentText);
                         reportMetaData.Source = "jsonFile";
                         reportMetaData.Tags.RalroraReportMetadataSource = CommonLogParser.GetRalroraMetadataSource(reportMetaData.Source);
-                        prd.RalroraReportMetadataSource = reportMetaData.Tags.RalroraReportMetadataSource;
                         CommonLogProcessor.AddMetaDataToDeviceReport(prd, reportMetaData);
                     }
                     else if (attachment.ContentText.Contains(CommonLogParser.HaierLogTypeIndicator))
