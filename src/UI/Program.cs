@@ -30,16 +30,24 @@ namespace PogoLT.UI
         public static int Main(string[] args)
         {
             new Logger();
-            CommonLogParser.Initialize();
-            FridgeTag2LogParser.Initialize();
-            MetaFridgeLogParser.Initialize();
-            HaierLogParser.Initialize();
-            EmailBodyTextParser.Initialize();
+            InitializeParsers();
 
             ProductInfo productInfo = Helper.GetProductInfo(null, null);
             Console.WriteLine(productInfo.DisplayVersion);
             CheckForUpdate(productInfo);
             return Run(args);
+        }
+
+        /// <summary>
+        /// Fills the parsers' maps: once per process.
+        /// </summary>
+        public static void InitializeParsers()
+        {
+            CommonLogParser.Initialize();
+            FridgeTag2LogParser.Initialize();
+            MetaFridgeLogParser.Initialize();
+            HaierLogParser.Initialize();
+            EmailBodyTextParser.Initialize();
         }
 
         /// <summary>

@@ -1,8 +1,6 @@
 using MimeKit;
 using PogoLITE.Models;
-using PogoLITE.Parsers;
 using PogoLT.Models.Email;
-using PogoLT.Parsers;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -27,11 +25,7 @@ namespace PogoLT.Tests
                 return;
             }
             initialized = true;
-            CommonLogParser.Initialize();
-            FridgeTag2LogParser.Initialize();
-            MetaFridgeLogParser.Initialize();
-            HaierLogParser.Initialize();
-            EmailBodyTextParser.Initialize();
+            UI.Program.InitializeParsers();
         }
 
         public static string Path(string name) => System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", name);
