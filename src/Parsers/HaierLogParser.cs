@@ -41,6 +41,7 @@ namespace PogoLITE.Parsers
                     {
                         string[] tokens = line.Split(',');
                         int colon = line.IndexOf(':');
+                        string key = colon > 0 ? line.Substring(0, colon).Trim() : null;
                         if (line.Contains(CommonLogParser.HaierLogTypeIndicator))
                         {
                             parsedReportData.LoggerType = CommonLogParser.GetLogType(line.Trim());
@@ -55,10 +56,9 @@ namespace PogoLITE.Parsers
                                 "MM.dd.yyyy HH:mm:ss", CultureInfo.InvariantCulture);
                             parsedReportData.Parsed.Haier.TemperatureRecords[record.DateTime] = record;
                         }
-                        else if (colon > 0 && metaDataColumnMap.ContainsKey(line.Substring(0, colon).Trim()))
+                        else if (key != null && metaDataColumnMap.ContainsKey(key))
                         {
-                            MetaFridgeLogParser.SetObjectPropertyValue(metaDataColumnMap[line.Substring(0, colon).Trim()],
-                                line.Substring(colon + 1).Trim(), parsedReportData);
+                            MetaFridgeLogParser.SetObjectPropertyValue(metaDataColumnMap[key], line.Substring(colon + 1).Trim(), parsedReportData);
                         }
                     }
                 }
