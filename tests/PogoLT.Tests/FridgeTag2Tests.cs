@@ -37,5 +37,16 @@ namespace PogoLT.Tests
             Assert.True(errorDay.IsDataError);
             Assert.Equal(new double[] { 1440, 0 }, new[] { errorDay.DataErrorMinutes, errorDay.InSpecTimeMinutes });
         }
+
+        [Fact]
+        public void ReadsAnAlarmLineWhoseOtherKeysAreNotMapped()
+        {
+            string log = TestData.Read("ft2-16024353.txt").Replace("   T AL: -0.5\n   t AL: 60\n", "   T AL: -0.5, t AL: 60, Cdown 2: 0, In: 0\n");
+
+            ParsedReportData report = FridgeTag2LogParser.ParseFile(new ParsedReportData(), log);
+
+            Assert.Equal(new[] { "-0.5", "60" }, new[] { report.LowerAlarmLimitTemperature, report.LowerAlarmLimitMinutes });
+            Assert.Equal(3, report.Parsed.FridgeTag2.TemperatureRecords.Count);
+        }
     }
 }

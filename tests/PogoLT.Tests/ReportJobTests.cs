@@ -1,6 +1,7 @@
 using PogoLITE.Models;
 using PogoLITE.Models.Parsing;
 using PogoLITE.Models.Processing.Common;
+using PogoLITE.Parsers;
 using PogoLITE.Processors;
 using PogoLT.Enums;
 using PogoLT.Models.Email;
@@ -56,9 +57,41 @@ namespace PogoLT.Tests
             // no metadata at all
             Assert.False(job.AddReportEmail("x", mail, "Report attached.").IsValidated);
 
+            // a metadata file without a refrigerator, and no log
+            mail.Attachs.Add(new MessageAttachmentWrapper { FileName = "r.json", ContentText = "{\"timestamp\": 1793952000000, \"refrigerator\": null}" });
+            Assert.False(job.AddReportEmail("r", mail, null).IsValidated);
+
             OverallReportStats stats = job.OverallReportStatsProcessor.GetOverallReportStats();
             Assert.Equal(new[] { "m" }, stats.ManualReportUids);
-            Assert.Equal(new[] { "n", "x" }, stats.ReportFailuresByUid);
+            Assert.Equal(new[] { "n", "x", "r" }, stats.ReportFailuresByUid);
+        }
+
+        [Fact]
+        public void ReadsACfd50LogThatBeginsWithAByteOrderMark()
+        {
+            string csv = TestData.LoadEmail("r3-cfd50-gwagwa").Item1.Attachs.Single(a => a.FileName.EndsWith(".csv")).ContentText;
+
+            ParsedReportData report = MetaFridgeLogParser.ParseFile(new ParsedReportData(), "\uFEFF" + csv);
+
+            Assert.Equal(new[] { "CFD-50-0007", "MetaFridge" }, new[] { report.Serial, report.LoggerType });
+            Assert.Equal(3, report.Parsed.MetaFridge.TemperatureRecords.Count);
+        }
+
+        [Fact]
+        public void EachHaierDayAveragesAllItsOwnReadings()
+        {
+            TestData.Initialize();
+            ParsedReportData report = HaierLogParser.ParseFile(new ParsedReportData(), "HETL\nSerial Number: HR-1\nLower Alarm Limit Minutes: 60\n" +
+                "Upper Alarm Limit Minutes: 30\n11.06.2026,23:42:00,4.0\n11.06.2026,23:48:00,4.0\n11.06.2026,23:54:00,7.0\n" +
+                "11.07.2026,00:00:00,6.0\n11.07.2026,00:06:00,2.0\n");
+
+            HaierLogProcessor.RunAlarmCalculationsForThisReport(report);
+
+            var days = report.Processed.DailyTemperatureStatsRecord;
+            Assert.Equal(new float?[] { 5, 4, 7 }, new[] { days[new DateTime(2026, 11, 6)].AverageTemperature,
+                days[new DateTime(2026, 11, 6)].MinimumTemperature, days[new DateTime(2026, 11, 6)].MaximumTemperature });
+            Assert.Equal(new float?[] { 4, 2, 6 }, new[] { days[new DateTime(2026, 11, 7)].AverageTemperature,
+                days[new DateTime(2026, 11, 7)].MinimumTemperature, days[new DateTime(2026, 11, 7)].MaximumTemperature });
         }
 
         [Theory]
@@ -107,6 +140,17 @@ namespace PogoLT.Tests
             Assert.Equal(new[] { 2.5, 0.25, 0.5 }, report.Processed.AlarmStats.Days.ContinuousAlarmDaysList);
             Assert.Equal(2.5, report.Processed.AlarmStats.Days.LongestContinuousAlarm);
             Assert.Equal(5, report.Processed.AlarmStats.Days.WithAlarms);
+        }
+
+        [Fact]
+        public void AReportWithoutMinutesHasNoPercentages()
+        {
+            ParsedReportData report = new ParsedReportData();
+
+            CommonLogProcessor.AggregateAlarmCalculationResultsForThisReport(report);
+
+            Assert.Equal(new double[] { 0, 0, 0, 0 }, new[] { report.Processed.AlarmStats.Percentages.Alarm, report.Processed.AlarmStats.Percentages.InSpec,
+                report.Processed.AlarmStats.Percentages.OutOfSpecButNotAlarming, report.Processed.AlarmStats.Percentages.DataError });
         }
     }
 }

@@ -343,10 +343,13 @@ namespace PogoLITE.Processors
                 parsedReportData.Processed.AlarmStats.Days.LongestContinuousAlarm = parsedReportData.Processed.AlarmStats.Days.ContinuousAlarmDaysList.Max();
             }
 
-            parsedReportData.Processed.AlarmStats.Percentages.DataError = (parsedReportData.Processed.AlarmStats.Minutes.DataError / parsedReportData.Processed.AlarmStats.Minutes.Days) * 100;
-            parsedReportData.Processed.AlarmStats.Percentages.InSpec = (parsedReportData.Processed.AlarmStats.Minutes.InSpec / parsedReportData.Processed.AlarmStats.Minutes.Days) * 100;
-            parsedReportData.Processed.AlarmStats.Percentages.OutOfSpecButNotAlarming = (parsedReportData.Processed.AlarmStats.Minutes.OutOfSpecButNotAlarming / parsedReportData.Processed.AlarmStats.Minutes.Days) * 100;
-            parsedReportData.Processed.AlarmStats.Percentages.Alarm = (parsedReportData.Processed.AlarmStats.Minutes.Alarm / parsedReportData.Processed.AlarmStats.Minutes.Days) * 100;
+            if (parsedReportData.Processed.AlarmStats.Minutes.Days > 0)
+            {
+                parsedReportData.Processed.AlarmStats.Percentages.DataError = (parsedReportData.Processed.AlarmStats.Minutes.DataError / parsedReportData.Processed.AlarmStats.Minutes.Days) * 100;
+                parsedReportData.Processed.AlarmStats.Percentages.InSpec = (parsedReportData.Processed.AlarmStats.Minutes.InSpec / parsedReportData.Processed.AlarmStats.Minutes.Days) * 100;
+                parsedReportData.Processed.AlarmStats.Percentages.OutOfSpecButNotAlarming = (parsedReportData.Processed.AlarmStats.Minutes.OutOfSpecButNotAlarming / parsedReportData.Processed.AlarmStats.Minutes.Days) * 100;
+                parsedReportData.Processed.AlarmStats.Percentages.Alarm = (parsedReportData.Processed.AlarmStats.Minutes.Alarm / parsedReportData.Processed.AlarmStats.Minutes.Days) * 100;
+            }
 
             var x = parsedReportData;
             return x;
@@ -455,7 +458,7 @@ namespace PogoLITE.Processors
                     {
                         Log.Debug("       - Yes. Report metadata found");
                         Log.Debug("       - Does the serial number exist in the report metadata?");
-                        if (prd.ReportMetaData.Refrigerator.DeviceId != null)
+                        if (prd.ReportMetaData.Refrigerator?.DeviceId != null)
                         {
                             if (prd.ReportMetaData.Source == "jsonFile")
                             {

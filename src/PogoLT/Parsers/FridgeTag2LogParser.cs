@@ -645,10 +645,13 @@ namespace PogoLITE.Parsers
                     foreach(KeyValuePair<string,string> eachKeyValue in fp.KeyValues)
                     {
                         string concatenatedKeyLookup = fp.ParentPath + "." + eachKeyValue.Key;
-                        string propertyName = reportHeaderColumnMap[concatenatedKeyLookup];
-                        PropertyInfo prop = header.GetType().GetProperty(propertyName);
+                        if (reportHeaderColumnMap.ContainsKey(concatenatedKeyLookup))
+                        {
+                            string propertyName = reportHeaderColumnMap[concatenatedKeyLookup];
+                            PropertyInfo prop = header.GetType().GetProperty(propertyName);
 
-                        prop.SetValue(header, Convert.ChangeType(eachKeyValue.Value, prop.PropertyType), null);
+                            prop.SetValue(header, Convert.ChangeType(eachKeyValue.Value, prop.PropertyType), null);
+                        }
                     }
                 }
 

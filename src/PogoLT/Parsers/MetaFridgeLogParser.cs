@@ -61,7 +61,7 @@ namespace PogoLITE.Parsers
                             {
                                 if (tokens.Length > 2)
                                 {
-                                    token1 = tokens[0];
+                                    token1 = token1Cleaned;
                                     token2 = tokens[2];
                                     // Verify that we're dealing with the right columns
                                     if (!metaDataReportedDateColumn.Contains(token1) 

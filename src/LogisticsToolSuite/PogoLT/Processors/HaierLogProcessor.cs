@@ -44,10 +44,6 @@ namespace PogoLT.Processors
                     //
                     // HANDLE THE TEMPERATURE VARIABLES
                     float temperature = float.Parse(htr.Temperature);
-                    if (!temperaturesByDay.Contains(temperature))
-                    {
-                        temperaturesByDay.Add(temperature);
-                    }
 
                     if (isFirstPass)
                     {
@@ -89,6 +85,7 @@ namespace PogoLT.Processors
                         dailyTemperatureStatsRecord = new DailyTemperatureStatsRecord();
 
                     }
+                    temperaturesByDay.Add(temperature);
 
                     //
                     // HANDLE THE ELAPSED TIME VARIABLES
