@@ -191,6 +191,15 @@ namespace PogoLITE.Lib
                                 var mimeEntity = imapClient.Inbox.GetBodyPart(messageInfo.UniqueId, attachment);
                                 messageAttachmentWrapper.MimeKitAttachment = mimeEntity;
                                 mailMessageWrapper.Attachments.Add(mimeEntity);
+                                using (MemoryStream ms = new MemoryStream())
+                                {
+                                    ((MimePart)mimeEntity).Content.DecodeTo(ms);
+                                    ms.Position = 0;
+                                    using (StreamReader reader = new StreamReader(ms, encoding))
+                                    {
+                                        messageAttachmentWrapper.ContentText = reader.ReadToEnd();
+                                    }
+                                }
                                 mailMessageWrapper.Attachs.Add(messageAttachmentWrapper);
 
                                 Log.Debug("   - Success ");

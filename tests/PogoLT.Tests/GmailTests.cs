@@ -1,5 +1,8 @@
+using Google.Apis.Gmail.v1.Data;
 using Newtonsoft.Json.Linq;
+using PogoLT.Lib;
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Http;
@@ -39,6 +42,15 @@ namespace PogoLT.Tests
                 HttpResponseMessage profile = await client.GetAsync("https://www.googleapis.com/gmail/v1/users/me/profile?access_token=" + accessToken);
                 Assert.Equal(HttpStatusCode.Unauthorized, profile.StatusCode);
             }
+        }
+
+        [Fact]
+        public void AnEmailWithoutSubjectAndDateHeadersHasNeither()
+        {
+            var headers = new List<MessagePartHeader> { new MessagePartHeader { Name = "From", Value = "a@facility.example" } };
+
+            Assert.Null(GmailApiClient.GetEmailSubjectLine(headers));
+            Assert.Null(GmailApiClient.GetEmailDate(headers));
         }
     }
 }

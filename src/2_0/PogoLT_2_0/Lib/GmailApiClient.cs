@@ -636,6 +636,7 @@ namespace PogoLT.Lib
 
                             // we need to refresh the service to update the access token within the gmail service client 
                             service = GetGmailService();
+                            message = GetMessage("me", email.Id);
 
                             Log.Debug("   - " + emailId + " Tokens succesfully acquired");
                         }
@@ -947,6 +948,7 @@ namespace PogoLT.Lib
 
                         // we need to refresh the service to update the access token within the gmail service client 
                         service = GetGmailService();
+                        message = GetMessage("me", email.Id);
 
                         Log.Debug("   - Tokens succesfully acquired");
                     }
@@ -1214,6 +1216,7 @@ namespace PogoLT.Lib
 
                             // we need to refresh the service to update the access token within the gmail service client 
                             service = GetGmailService();
+                            message = GetMessage("me", email.Id);
 
                             Log.Debug("   - Tokens succesfully acquired");
                         }
@@ -1616,7 +1619,7 @@ namespace PogoLT.Lib
         {
             MessagePartHeader subject = headers.SingleOrDefault(item => item.Name == "Subject");
 
-            return subject.Value;
+            return subject?.Value;
 
         }
 
@@ -1631,7 +1634,7 @@ namespace PogoLT.Lib
 
             // the issue is that not all email messages will have the same format 
 
-            return date.Value;
+            return date?.Value;
 
         }
 
