@@ -21,12 +21,12 @@ namespace PogoLITE.Helpers
         /// <param name="report"></param>
         public static void RunAlarmCalculationsForThisReport(ParsedReportData report)
         {
-            bool uAlarmEnabled = Helper.ConvertStringToInt(report.LowerAlarmLimitMinutes) != null;
-            bool lAlarmEnabled = Helper.ConvertStringToInt(report.UpperAlarmLimitMinutes) != null;
-            if (uAlarmEnabled && lAlarmEnabled)
+            bool lAlarmEnabled = Helper.ConvertStringToInt(report.LowerAlarmLimitMinutes) != null;
+            bool uAlarmEnabled = Helper.ConvertStringToInt(report.UpperAlarmLimitMinutes) != null;
+            if (lAlarmEnabled && uAlarmEnabled)
             {
-                int uAlarmEnabledLimitMins = Helper.ConvertStringToInt(report.LowerAlarmLimitMinutes).Value;
-                int lAlarmEnabledLimitMins = Helper.ConvertStringToInt(report.UpperAlarmLimitMinutes).Value;
+                int lAlarmEnabledLimitMins = Helper.ConvertStringToInt(report.LowerAlarmLimitMinutes).Value;
+                int uAlarmEnabledLimitMins = Helper.ConvertStringToInt(report.UpperAlarmLimitMinutes).Value;
                 foreach (KeyValuePair<DateTime, FridgeTag2TemperatureRecord> temperatureRecord in report.Parsed.FridgeTag2.TemperatureRecords)
                 {
                     FridgeTag2TemperatureRecord r = report.Parsed.FridgeTag2.TemperatureRecords[temperatureRecord.Key];
@@ -105,13 +105,13 @@ namespace PogoLITE.Helpers
                                 DateTime s = r.Date;
                                 uAlarmTriggerTimeMins = (Int32.Parse(UAlarmTimeSplit[0]) * 60) + Int32.Parse(UAlarmTimeSplit[1]);
 
-                                if (uAlarmTriggerTimeMins < lAlarmEnabledLimitMins)
+                                if (uAlarmTriggerTimeMins < uAlarmEnabledLimitMins)
                                 {
                                     uMissingFraction = (uTimeOutOfRangeFraction) - uAlarmTriggerTimeMins;
                                 }
-                                else if (uAlarmTriggerTimeMins > lAlarmEnabledLimitMins)
+                                else if (uAlarmTriggerTimeMins > uAlarmEnabledLimitMins)
                                 {
-                                    uMissingFraction = (uTimeOutOfRangeFraction) - (lAlarmEnabledLimitMins);
+                                    uMissingFraction = (uTimeOutOfRangeFraction) - (uAlarmEnabledLimitMins);
                                 }
                             }
                         }
@@ -127,13 +127,13 @@ namespace PogoLITE.Helpers
                                 DateTime s = r.Date;
                                 lAlarmTriggerTimeMins = (Int32.Parse(LAlarmTimeSplit[0]) * 60) + Int32.Parse(LAlarmTimeSplit[1]);
 
-                                if (lAlarmTriggerTimeMins < uAlarmEnabledLimitMins)
+                                if (lAlarmTriggerTimeMins < lAlarmEnabledLimitMins)
                                 {
                                     lMissingFraction = (lTimeOutOfRangeFraction) - lAlarmTriggerTimeMins;
                                 }
-                                else if (lAlarmTriggerTimeMins > uAlarmEnabledLimitMins)
+                                else if (lAlarmTriggerTimeMins > lAlarmEnabledLimitMins)
                                 {
-                                    lMissingFraction = (lTimeOutOfRangeFraction) - (uAlarmEnabledLimitMins);
+                                    lMissingFraction = (lTimeOutOfRangeFraction) - (lAlarmEnabledLimitMins);
                                 }
                             }
 

@@ -43,30 +43,30 @@ namespace PogoLITE.Helpers
             foreach (var row in prd.ReportData)
             {
                 
-                FinalReportData30Dtr row2 = new FinalReportData30Dtr();
+                FinalReportData30Dtr reportRow = new FinalReportData30Dtr();
                 var serial = row.Value.Serial ?? "";
                 var logicalSerialNumber = row.Value.LogicalSerialNumber ?? "";
 
                 prd.OverallReportStats.LoggersWithAlarms.TryGetValue(logicalSerialNumber, out int alarmcount);
 
-                row2.Serial = serial;
-                row2.AlarmCount = alarmcount;
+                reportRow.Serial = serial;
+                reportRow.AlarmCount = alarmcount;
                 
-                row2.AlarmTimePercent = Math.Round(row.Value.Processed.AlarmStats.Percentages.Alarm, 2);
-                row2.ExcursionTimePercent = Math.Round(row.Value.Processed.AlarmStats.Percentages.OutOfSpecButNotAlarming, 2);
-                row2.SafeTimePercent = Math.Round(row.Value.Processed.AlarmStats.Percentages.InSpec, 2);
-                row2.DataErrorPercent = Math.Round(row.Value.Processed.AlarmStats.Percentages.DataError, 2);
-                row2.Facility = row.Value.ReportMetaData.Facility.Name ?? "";
-                row2.LgaSubcountry = row.Value.ReportMetaData.Facility.District ?? "";
-                row2.State = row.Value.ReportMetaData.Facility.State ?? "";
-                row2.CceMfg = row.Value.ReportMetaData.Refrigerator.Manufacturer ?? "";
-                row2.CceModel = row.Value.ReportMetaData.Refrigerator.Model ?? "";
-                row2.GpsLocation = row.Value.ReportMetaData.getGpsCoordinates();
-                row2.Contact = row.Value.ReportMetaData.Facility.ManagerName ?? "";
-                row2.PhoneEmail = row.Value.ReportMetaData.Facility.ManagerPhone ?? "";
-                row2.Notes = row.Value.ReportMetaData.Notes ?? "";
+                reportRow.AlarmTimePercent = Math.Round(row.Value.Processed.AlarmStats.Percentages.Alarm, 2);
+                reportRow.ExcursionTimePercent = Math.Round(row.Value.Processed.AlarmStats.Percentages.OutOfSpecButNotAlarming, 2);
+                reportRow.SafeTimePercent = Math.Round(row.Value.Processed.AlarmStats.Percentages.InSpec, 2);
+                reportRow.DataErrorPercent = Math.Round(row.Value.Processed.AlarmStats.Percentages.DataError, 2);
+                reportRow.Facility = row.Value.ReportMetaData.Facility.Name ?? "";
+                reportRow.LgaSubcountry = row.Value.ReportMetaData.Facility.District ?? "";
+                reportRow.State = row.Value.ReportMetaData.Facility.State ?? "";
+                reportRow.CceMfg = row.Value.ReportMetaData.Refrigerator.Manufacturer ?? "";
+                reportRow.CceModel = row.Value.ReportMetaData.Refrigerator.Model ?? "";
+                reportRow.GpsLocation = row.Value.ReportMetaData.getGpsCoordinates();
+                reportRow.Contact = row.Value.ReportMetaData.Facility.ManagerName ?? "";
+                reportRow.PhoneEmail = row.Value.ReportMetaData.Facility.ManagerPhone ?? "";
+                reportRow.Notes = row.Value.ReportMetaData.Notes ?? "";
 
-                fr.Add(row2);
+                fr.Add(reportRow);
             }
             var fr2 = fr
             .OrderByDescending(o => o.AlarmCount)
@@ -263,7 +263,7 @@ namespace PogoLITE.Helpers
 
 
 
-            foreach (var row6 in reportData)
+            foreach (var reportRow in reportData)
             {
 
 
@@ -278,17 +278,17 @@ namespace PogoLITE.Helpers
 
                 dataRow.Cells[0].VerticalAlignment = VerticalAlignment.Top;
 
-                dataRow.Cells[0].AddParagraph(row6.AlarmCount.ToString());
-                dataRow.Cells[1].AddParagraph(row6.AlarmTimePercent.ToString());
-                dataRow.Cells[2].AddParagraph(row6.ExcursionTimePercent.ToString());
-                dataRow.Cells[3].AddParagraph(row6.SafeTimePercent.ToString());
-                dataRow.Cells[4].AddParagraph(row6.DataErrorPercent.ToString());
-                dataRow.Cells[5].AddParagraph(row6.CceModel.ToString());
-                dataRow.Cells[6].AddParagraph(row6.Facility.ToString());
-                dataRow.Cells[7].AddParagraph(row6.Contact.ToString());
-                dataRow.Cells[8].AddParagraph(row6.PhoneEmail.ToString());
-                dataRow.Cells[9].AddParagraph(row6.Serial);
-                dataRow.Cells[10].AddParagraph(row6.Notes.ToString());
+                dataRow.Cells[0].AddParagraph(reportRow.AlarmCount.ToString());
+                dataRow.Cells[1].AddParagraph(reportRow.AlarmTimePercent.ToString());
+                dataRow.Cells[2].AddParagraph(reportRow.ExcursionTimePercent.ToString());
+                dataRow.Cells[3].AddParagraph(reportRow.SafeTimePercent.ToString());
+                dataRow.Cells[4].AddParagraph(reportRow.DataErrorPercent.ToString());
+                dataRow.Cells[5].AddParagraph(reportRow.CceModel.ToString());
+                dataRow.Cells[6].AddParagraph(reportRow.Facility.ToString());
+                dataRow.Cells[7].AddParagraph(reportRow.Contact.ToString());
+                dataRow.Cells[8].AddParagraph(reportRow.PhoneEmail.ToString());
+                dataRow.Cells[9].AddParagraph(reportRow.Serial);
+                dataRow.Cells[10].AddParagraph(reportRow.Notes.ToString());
 
 
             }
@@ -500,15 +500,15 @@ namespace PogoLITE.Helpers
 
         static void AddDataRow(Table t, String category, String value1, String value2)
         {
-            Row row2 = t.AddRow();
-            row2.Borders.Visible = true;
-            row2.Format.Font.Bold = false;
-            row2.Borders.Visible = true;
-            row2.Cells[0].VerticalAlignment = VerticalAlignment.Top;
+            Row row = t.AddRow();
+            row.Borders.Visible = true;
+            row.Format.Font.Bold = false;
+            row.Borders.Visible = true;
+            row.Cells[0].VerticalAlignment = VerticalAlignment.Top;
 
-            row2.Cells[0].AddParagraph(category);
-            row2.Cells[1].AddParagraph(value1);
-            row2.Cells[2].AddParagraph(value2);
+            row.Cells[0].AddParagraph(category);
+            row.Cells[1].AddParagraph(value1);
+            row.Cells[2].AddParagraph(value2);
         }
     }
 }

@@ -81,7 +81,7 @@ namespace PogoLT.Lib
 
         public static UserLoginResult InitializeClient()
         {
-            UserLoginResult userProfile = new UserLoginResult();
+            UserLoginResult loginResult = new UserLoginResult();
 
             try
             {
@@ -136,16 +136,16 @@ namespace PogoLT.Lib
                 service = GetGmailService();
 
                 Log.Debug(" - Retrieve gmail user profile from network");
-                userProfile.userProfile = GetUserProfile();
+                loginResult.userProfile = GetUserProfile();
 
-                userProfile.result = true;
+                loginResult.result = true;
             }
             catch (GmailServiceException ex)
             {
                 Log.Error(" - Gmail user sign-in has failed");
                 Log.Error(" - An exception was thrown while initializing the gmail service");
-                userProfile.userProfile = null;
-                userProfile.result = false;
+                loginResult.userProfile = null;
+                loginResult.result = false;
 
                 string message = "An exception occurred while initializing the gmail service";
                 Helper.PrintExceptionToLog(ex, message);
@@ -157,8 +157,8 @@ namespace PogoLT.Lib
             {
                 Log.Error(" - Gmail user sign-in has failed");
                 Log.Error(" - An exception was thrown while retrieving the gmail user profile from the network");
-                userProfile.userProfile = null;
-                userProfile.result = false;
+                loginResult.userProfile = null;
+                loginResult.result = false;
 
                 string message = "An exception occurred while retrieving the user profile information";
                 Helper.PrintExceptionToLog(ex, message);
@@ -169,8 +169,8 @@ namespace PogoLT.Lib
             {
                 Log.Error(" - Gmail user sign-in has failed");
                 Log.Error(" - An unknown exception was thrown while signing in the gmail user");
-                userProfile.userProfile = null;
-                userProfile.result = false;
+                loginResult.userProfile = null;
+                loginResult.result = false;
 
                 string message = "An unknown exception was thrown while signing in the gmail user";
                 Helper.PrintExceptionToLog(ex, message);
@@ -178,7 +178,7 @@ namespace PogoLT.Lib
                 throw ex;
             }
 
-            return userProfile;
+            return loginResult;
         }
 
         public static UserCredential AuthorizeUser(int timeout = 120000)

@@ -237,8 +237,8 @@ namespace PogoLITE.Parsers
 
             string prefix = @"[0-9][0-9][0-9][0-9]-[0-9][0-9]-[0-9][0-9] [0-9][0-9]:[0-9][0-9]";
             string value = "";
-            string foo = fp.Line;
-            var dateMatchTwoColons = foo.Split(new[] {':'});
+            string line = fp.Line;
+            var dateMatchTwoColons = line.Split(new[] {':'});
 
             if (commaCount > 0)
             {
@@ -292,13 +292,13 @@ namespace PogoLITE.Parsers
             else
             {
 
-                if (Regex.IsMatch(foo, prefix))
+                if (Regex.IsMatch(line, prefix))
                 {
 
                     int firstColon;
-                    firstColon = foo.IndexOf(':');
+                    firstColon = line.IndexOf(':');
 
-                    value = foo.Substring(firstColon + 1, foo.Length - (firstColon + 1));
+                    value = line.Substring(firstColon + 1, line.Length - (firstColon + 1));
                     
                     output.Add(fp.KeyName, value.Trim());
                 }
@@ -490,8 +490,8 @@ namespace PogoLITE.Parsers
         private static FridgeTag2TemperatureRecord ProcessHistDailyRecordData(FilePointer fp,
             FridgeTag2TemperatureRecord output)
         {
-            var commaCount = fp.Line.Count(f => f == ':');
-            if (commaCount > 1)
+            var colonCount = fp.Line.Count(f => f == ':');
+            if (colonCount > 1)
             {
                 string[] splitLine = fp.Line.Split(new char[] {','});
 
@@ -512,8 +512,8 @@ namespace PogoLITE.Parsers
                     }
 
                     // Exceptions to keys with colons in them
-                    commaCount = each.Count(f => f == ':');
-                    if (commaCount > 1)
+                    colonCount = each.Count(f => f == ':');
+                    if (colonCount > 1)
                     {
                         // date value has a : in it, at least HistDailyAlarmRecordData log data.
                         // Grabs the value after the first :
@@ -590,7 +590,7 @@ namespace PogoLITE.Parsers
             string value = null;
             if (reportHeaderColumnMap.ContainsKey(fp.PathString))
             {
-                var commaCount = fp.Line.Count(f => f == ':');
+                var colonCount = fp.Line.Count(f => f == ':');
 
                 //      2021-03-22 00:51:43
 
@@ -605,7 +605,7 @@ namespace PogoLITE.Parsers
                     prop.SetValue(header, Convert.ChangeType(value, prop.PropertyType), null);
                 }
             
-                else if (commaCount == 1)
+                else if (colonCount == 1)
                 {
                     string[] keyValuePair = fp.Line.Split(new[] { ':' });
 

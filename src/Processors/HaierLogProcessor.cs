@@ -21,7 +21,7 @@ namespace PogoLT.Processors
             {
                 int AlarmMinutesLo = PogoLITE.Helpers.Helper.ConvertStringToInt(report.LowerAlarmLimitMinutes).Value;
                 int AlarmMinutesHi = PogoLITE.Helpers.Helper.ConvertStringToInt(report.UpperAlarmLimitMinutes).Value;
-                DateTime TriggeredTime = new DateTime();
+                DateTime previousTimestamp = new DateTime();
                 DateTime timestamp = new DateTime();
                 bool isFirstPass = true;
                 int elapsedTimeHot = 0;
@@ -47,10 +47,10 @@ namespace PogoLT.Processors
 
                     if (isFirstPass)
                     {
-                        TriggeredTime = timestamp;
+                        previousTimestamp = timestamp;
                     }
 
-                    if (TriggeredTime.Date != timestamp.Date)
+                    if (previousTimestamp.Date != timestamp.Date)
                     {
                         // Dump the stats into the dailyTemperatureStatsForReport
                         dailyTemperatureStatsRecord.InSpecTimeMinutes = elapsedTimeInSpec;
@@ -66,9 +66,9 @@ namespace PogoLT.Processors
                             dailyTemperatureStatsRecord.MinimumTemperature = temperaturesByDay.Min();
                             dailyTemperatureStatsRecord.AverageTemperature = temperaturesByDay.Average();
                         } else { Serilog.Log.Error(" - Unable to determine daily max and min temperature for " + timestamp.Date); }
-                        if (!report.Processed.DailyTemperatureStatsRecord.ContainsKey(TriggeredTime.Date))
+                        if (!report.Processed.DailyTemperatureStatsRecord.ContainsKey(previousTimestamp.Date))
                         {
-                            report.Processed.DailyTemperatureStatsRecord.Add(TriggeredTime.Date, dailyTemperatureStatsRecord);
+                            report.Processed.DailyTemperatureStatsRecord.Add(previousTimestamp.Date, dailyTemperatureStatsRecord);
                         }
 
                         // Reset all temporary variables
@@ -130,7 +130,7 @@ namespace PogoLT.Processors
                         elapsedTimeHot = 0;
                     }
                     isFirstPass = false;
-                    TriggeredTime = timestamp;
+                    previousTimestamp = timestamp;
                 }
 
                 if (!report.Processed.DailyTemperatureStatsRecord.ContainsKey(timestamp.Date))
