@@ -85,12 +85,12 @@ namespace PogoLITE.Helpers
                     if (r.UOutOfRangeDuration != null)
                     {
                         uTimeOutOfRangeFraction = Int32.Parse(r.UOutOfRangeDuration);
-                        uTimeOutOfRangeFraction = uTimeOutOfRangeFraction > 1440 ? 1440 : uTimeOutOfRangeFraction;
+                        uTimeOutOfRangeFraction = uTimeOutOfRangeFraction > Constants.MINUTES_IN_DAY ? Constants.MINUTES_IN_DAY : uTimeOutOfRangeFraction;
                     }
                     if (r.LOutOfRangeDuration != null)
                     {
                         lTimeOutOfRangeFraction = Int32.Parse(r.LOutOfRangeDuration);
-                        lTimeOutOfRangeFraction = lTimeOutOfRangeFraction > 1440 ? 1440 : lTimeOutOfRangeFraction;
+                        lTimeOutOfRangeFraction = lTimeOutOfRangeFraction > Constants.MINUTES_IN_DAY ? Constants.MINUTES_IN_DAY : lTimeOutOfRangeFraction;
                     }
 
 
@@ -102,7 +102,6 @@ namespace PogoLITE.Helpers
                             String[] UAlarmTimeSplit = r.UAlarmTriggerTime.Split(':');
                             if (UAlarmTimeSplit.Length == 2)
                             {
-                                DateTime s = r.Date;
                                 uAlarmTriggerTimeMins = (Int32.Parse(UAlarmTimeSplit[0]) * 60) + Int32.Parse(UAlarmTimeSplit[1]);
 
                                 if (uAlarmTriggerTimeMins < uAlarmEnabledLimitMins)
@@ -124,7 +123,6 @@ namespace PogoLITE.Helpers
                             String[] LAlarmTimeSplit = r.LAlarmTriggerTime.Split(new[] { ':' });
                             if (LAlarmTimeSplit.Length == 2)
                             {
-                                DateTime s = r.Date;
                                 lAlarmTriggerTimeMins = (Int32.Parse(LAlarmTimeSplit[0]) * 60) + Int32.Parse(LAlarmTimeSplit[1]);
 
                                 if (lAlarmTriggerTimeMins < lAlarmEnabledLimitMins)
@@ -146,7 +144,6 @@ namespace PogoLITE.Helpers
                     double inSpecTimeMinutes = finalRec.IsDataError ? 0 : minutesInADay - (outOfRangeMinutes);
                     double alarmTimeMinutes = uMissingFraction + lMissingFraction;
                     double outOfSpecButNotAlarmingMinutes = Constants.MINUTES_IN_DAY - (inSpecTimeMinutes + dataErrorMin + alarmTimeMinutes);
-                    int alarmDurationsMinutes = uAlarmTriggerTimeMins + lAlarmTriggerTimeMins;
                     finalRec.DataErrorMinutes = dataErrorMin;
                     finalRec.AlarmTimeMinutes = alarmTimeMinutes;
                     finalRec.OutOfSpecButNotAlarmingMinutes = outOfSpecButNotAlarmingMinutes;

@@ -250,8 +250,7 @@ namespace PogoLITE.Helpers
             {
                 try
                 {
-                    DateTime x = Convert.ToDateTime(s);
-                    return x;
+                    return Convert.ToDateTime(s);
 
                 }
                 catch (Exception)

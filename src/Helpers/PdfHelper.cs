@@ -30,10 +30,7 @@ namespace PogoLITE.Helpers
             reportFileName += ".pdf";
             pdfRenderer.RenderDocument();
 
-            string filename = reportFileName;
-
-
-            pdfRenderer.PdfDocument.Save(filename);
+            pdfRenderer.PdfDocument.Save(reportFileName);
         }
 
         private static List<FinalReportData30Dtr> Get30DtrReportDataAsList(Models.Parsing.ParsedReportsData prd)
@@ -68,12 +65,10 @@ namespace PogoLITE.Helpers
 
                 fr.Add(reportRow);
             }
-            var fr2 = fr
+            return fr
             .OrderByDescending(o => o.AlarmCount)
             .ThenByDescending(o => o.SafeTimePercent)
             .ToList();
-
-            return fr2;
          
 
         }

@@ -89,7 +89,7 @@ namespace PogoLT.Lib
                 // if a manual revoke was performed by the user this refresh operation will fail and throw an access token exception
                 // if the refresh completely fails the user will not be able to login - this should not happen unless the user revokes from settings
                 Log.Debug(" - Check the state of the oauth token");
-                RefreshAccessToken(120000);
+                RefreshAccessToken(defaultTimeout);
                 Log.Debug(" - Finished checking the state of the oauth token");
             }
             catch (GmailApiConnectionException ex)
@@ -108,7 +108,7 @@ namespace PogoLT.Lib
 
 
                 // this should throw all of the exceptions that authorize user will throw - let it flow back here
-                AuthorizeUser(120000);
+                AuthorizeUser(defaultTimeout);
 
                 Log.Debug(" - New oauth tokens successfully acquired");
 
@@ -632,7 +632,7 @@ namespace PogoLT.Lib
 
                             Log.Debug("   - " + emailId + " Tokens have been revoked... put the user through the oauth flow to get new tokens");
 
-                            RefreshAccessToken(120000);
+                            RefreshAccessToken(defaultTimeout);
 
                             // we need to refresh the service to update the access token within the gmail service client 
                             service = GetGmailService();
@@ -872,7 +872,6 @@ namespace PogoLT.Lib
                     if (taskResult.Name != DownloadResult.Name.OAUTH_FLOW_TIMEOUT && taskResult.Name != DownloadResult.Name.OAUTH_FLOW_CANCELLED)
                     {
                         taskResult.Name = DownloadResult.Name.NETWORK_DOWN;
-                        string message1 = "Failed to retrieve the email message from the gmail account ";
                         Log.Debug("   - " + emailId + " Failed to retrieve the email message from the gmail account ");
                         break;
                     }
@@ -944,7 +943,7 @@ namespace PogoLT.Lib
                         Log.Debug("   - Tokens have been revoked... put the user through the oauth flow to get new tokens");
 
 
-                        RefreshAccessToken(120000);
+                        RefreshAccessToken(defaultTimeout);
 
                         // we need to refresh the service to update the access token within the gmail service client 
                         service = GetGmailService();
@@ -1212,7 +1211,7 @@ namespace PogoLT.Lib
                             Log.Debug("   - Tokens have been revoked (message body text)... put the user through the oauth flow to get new tokens");
 
 
-                            RefreshAccessToken(120000);
+                            RefreshAccessToken(defaultTimeout);
 
                             // we need to refresh the service to update the access token within the gmail service client 
                             service = GetGmailService();
@@ -1410,7 +1409,7 @@ namespace PogoLT.Lib
 
                         // if the app was offline for more the 10 minutes the refresh might never have been done
                         // so the app has to try to re-refresh the access token
-                        RefreshAccessToken(120000);
+                        RefreshAccessToken(defaultTimeout);
 
                         // we need to refresh the service to update the access token within the gmail service client 
                         service = GetGmailService();
@@ -1519,7 +1518,7 @@ namespace PogoLT.Lib
 
                         // if the app was offline for more the 10 minutes the refresh might never have been done
                         // so the app has to try to re-refresh the access token
-                        RefreshAccessToken(120000);
+                        RefreshAccessToken(defaultTimeout);
 
                         // we need to refresh the service to update the access token within the gmail service client 
                         service = GetGmailService();
@@ -1921,8 +1920,7 @@ namespace PogoLT.Lib
             list.Add("Inbox");
 
 
-            IEnumerable<string> testVar = list;
-            return testVar;
+            return list;
 
         }
 

@@ -372,8 +372,7 @@ namespace PogoLITE.Parsers
                         }
                         else
                         {
-                            int num = -1;
-                            newTimeStamp = newTimeStamp.AddDays(num);
+                            newTimeStamp = newTimeStamp.AddDays(-1);
                         }
                         
                         ft = TemperatureRecord.Value;
@@ -401,8 +400,7 @@ namespace PogoLITE.Parsers
                         }
                         else
                         {
-                            int num = -1;
-                            newTimeStamp = newTimeStamp.AddDays(num);
+                            newTimeStamp = newTimeStamp.AddDays(-1);
                         }
 
                         ft = TemperatureRecord.Value;
@@ -439,8 +437,7 @@ namespace PogoLITE.Parsers
                         }
                         else
                         { 
-                            int num = -6;
-                            newTimeStamp = newTimeStamp.AddMinutes(num);
+                            newTimeStamp = newTimeStamp.AddMinutes(-6);
                         }
 
                         ft = TemperatureRecord.Value;

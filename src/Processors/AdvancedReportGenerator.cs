@@ -288,20 +288,10 @@ namespace PogoLT.Processors
             var sortedSenders = prsd.SenderReportsStats.OrderBy(r => r.Key).ToDictionary(r => r.Key, r => r.Value);
             foreach (var i in sortedSenders)
             {
-                List<DateTime> dates = new List<DateTime>();
-                List<string> phoneModels = new List<string>();
-                List<string> appVersions = new List<string>();
-
-                dates = i.Value.DateRangeOfReportsSent.OrderBy(x => x).ToList();
-                phoneModels = i.Value.PhoneModel.OrderBy(x => x).ToList();
-                appVersions = i.Value.AppVersion.OrderBy(x => x).ToList();
-
-                i.Value.DateRangeOfReportsSent = dates;
-                i.Value.PhoneModel = phoneModels;
-                i.Value.AppVersion = appVersions;
-
-                var ns = i.Value.OSVersion.OrderBy(x => x).ToList();
-                i.Value.OSVersion = ns;
+                i.Value.DateRangeOfReportsSent = i.Value.DateRangeOfReportsSent.OrderBy(x => x).ToList();
+                i.Value.PhoneModel = i.Value.PhoneModel.OrderBy(x => x).ToList();
+                i.Value.AppVersion = i.Value.AppVersion.OrderBy(x => x).ToList();
+                i.Value.OSVersion = i.Value.OSVersion.OrderBy(x => x).ToList();
             }
             js.Sender = sortedSenders;
 

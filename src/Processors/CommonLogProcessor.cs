@@ -20,14 +20,14 @@ namespace PogoLITE.Processors
             {
                 if (reportMetaData.Refrigerator.DeviceId != null)
                 {
-                    var x = reportMetaData.Refrigerator.DeviceId.Split(':');
-                    if (x.Length > 1)
+                    var split = reportMetaData.Refrigerator.DeviceId.Split(':');
+                    if (split.Length > 1)
                     {
-                        serialNumber = x[1].Replace("\"", "").Trim();
+                        serialNumber = split[1].Replace("\"", "").Trim();
                     }
                     else
                     {
-                        serialNumber = x[0];
+                        serialNumber = split[0];
                     }
                 }
                 else
@@ -248,7 +248,7 @@ namespace PogoLITE.Processors
                     }
                 }
 
-                currentAlarmDayFraction = da.Value.AlarmTimeMinutes / 1440;
+                currentAlarmDayFraction = da.Value.AlarmTimeMinutes / Constants.MINUTES_IN_DAY;
 
                 if (currentAlarmDayFraction > 0)
                 {
@@ -351,8 +351,7 @@ namespace PogoLITE.Processors
                 parsedReportData.Processed.AlarmStats.Percentages.Alarm = (parsedReportData.Processed.AlarmStats.Minutes.Alarm / parsedReportData.Processed.AlarmStats.Minutes.Days) * 100;
             }
 
-            var x = parsedReportData;
-            return x;
+            return parsedReportData;
         }
 
         public static ParsedReportsData TrackOverallReportLoggersWithAlarms(ParsedReportsData parsedReportsData)
@@ -384,8 +383,7 @@ namespace PogoLITE.Processors
                 }
             }
 
-            var x = parsedReportsData;
-            return x;
+            return parsedReportsData;
         }
 
         public static void SetReportMetadata(ParsedReportData prd)
@@ -501,8 +499,7 @@ namespace PogoLITE.Processors
                 if (prd.ReportMetaData.Timestamp != null && prd.ReportMetaData.Source == "jsonFile")
                 {
                     Log.Debug("       - Yes. Ralrora timestamp found in report metadata (sourced from json attachment)");
-                    DateTime? dt = Helper.FromUnixTime(prd.ReportMetaData.Timestamp.Value);
-                    prd.RalroraReportDateTime = dt.Value;
+                    prd.RalroraReportDateTime = Helper.FromUnixTime(prd.ReportMetaData.Timestamp.Value);
                 }
                 else if (prd.ReportMetaData.TimestampDateTimeBodyText != null && prd.ReportMetaData.Source == "bodyText")
                 {

@@ -29,7 +29,7 @@ namespace PogoLITE.Processors
 
                 Models.Processing.Common.DailyTemperatureStatsRecord stats = report.Processed.DailyTemperatureStatsRecord[pair.Key];
 
-                double totalMinute = 1440;
+                double totalMinute = Constants.MINUTES_IN_DAY;
                 double dataErrorMinutes = 0;
                 double temporaryOutOfSpecMinutes = 0;
                 double alarmTimeMinutes = 0;
