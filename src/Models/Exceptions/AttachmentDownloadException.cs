@@ -6,7 +6,7 @@ namespace PogoLITE.Models.Exceptions
     public class AttachmentDownloadException : Exception
     {
         public AttachmentDownloadException(string message)
-            : base(String.Format(message))
+            : base(message)
         {
         }
     }

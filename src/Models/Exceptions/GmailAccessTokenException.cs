@@ -10,7 +10,7 @@ namespace PogoLT.Models.Exceptions
     public class GmailAccessTokenException : Exception
     {
         public GmailAccessTokenException(string message)
-            : base(String.Format(message))
+            : base(message)
         {
         }
     }

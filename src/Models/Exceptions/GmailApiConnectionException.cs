@@ -10,7 +10,7 @@ namespace PogoLT.Models.Exceptions
     public class GmailApiConnectionException : Exception
     {
         public GmailApiConnectionException(string message)
-            : base(String.Format(message))
+            : base(message)
         {
         }
     }

@@ -10,7 +10,7 @@ namespace PogoLT.Models.Exceptions
     public class GmailAuthorizationException : Exception
     {
         public GmailAuthorizationException(string message)
-            : base(String.Format(message))
+            : base(message)
         {
         }
     }

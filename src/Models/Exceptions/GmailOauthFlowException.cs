@@ -10,7 +10,7 @@ namespace PogoLT.Models.Exceptions
     public class GmailOauthFlowException : Exception
     {
         public GmailOauthFlowException(string message)
-            : base(String.Format(message))
+            : base(message)
         {
         }
     }

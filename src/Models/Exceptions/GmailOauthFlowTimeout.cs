@@ -10,7 +10,7 @@ namespace PogoLT.Models.Exceptions
     public class GmailOauthFlowTimeout : Exception
     {
         public GmailOauthFlowTimeout(string message)
-            : base(String.Format(message))
+            : base(message)
         {
         }
     }

@@ -10,7 +10,7 @@ namespace PogoLT.Models.Exceptions
     public class GmailPaginationException : Exception
     {
         public GmailPaginationException(string message)
-            : base(String.Format(message))
+            : base(message)
         {
         }
     }

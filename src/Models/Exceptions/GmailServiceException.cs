@@ -10,7 +10,7 @@ namespace PogoLT.Models.Exceptions
     public class GmailServiceException : Exception
     {
         public GmailServiceException(string message)
-            : base(String.Format(message))
+            : base(message)
         {
         }
     }

@@ -10,7 +10,7 @@ namespace PogoLT.Models.Exceptions
     public class GmailUserProfileException : Exception
     {
         public GmailUserProfileException(string message)
-            : base(String.Format(message))
+            : base(message)
         {
         }
     }

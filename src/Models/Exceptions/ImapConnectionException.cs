@@ -10,7 +10,7 @@ namespace PogoLT.Models.Exceptions
     public class ImapConnectionException : Exception
     {
         public ImapConnectionException(string message)
-            : base(String.Format(message))
+            : base(message)
         {
         }
     }

@@ -6,7 +6,7 @@ namespace PogoLITE.Models.Exceptions
     public class ParsingException : Exception
     {
         public ParsingException(string message)
-            : base(String.Format(message))
+            : base(message)
         {
         }
     }
