@@ -258,7 +258,7 @@ namespace PogoLT.Lib
                     }
                 })
                 {
-                    IsBackground = false
+                    IsBackground = true
                 };
 
                 Log.Debug("   - Give gmail user 120 seconds to complete the oauth flow (if the oauth flow is required)");
@@ -338,8 +338,8 @@ namespace PogoLT.Lib
 
             // convert the dates to unix timestamp
 
-            int convertedStarDate = (int)(start.Subtract(new DateTime(1970, 1, 1))).TotalSeconds;
-            int convertedEndDate = (int)(end.Subtract(new DateTime(1970, 1, 1))).TotalSeconds;
+            int convertedStarDate = (int)(start.ToUniversalTime().Subtract(new DateTime(1970, 1, 1))).TotalSeconds;
+            int convertedEndDate = (int)(end.ToUniversalTime().Subtract(new DateTime(1970, 1, 1))).TotalSeconds;
 
             // subject query 
             string query = $"after: {convertedStarDate}, before: {convertedEndDate}, subject: { subject}";
@@ -442,7 +442,7 @@ namespace PogoLT.Lib
                         request.Q = query;
                         request.MaxResults = maxResults;
                         request.LabelIds = "INBOX";
-
+                        mailSummaryList.Clear();
 
                         do
                         {
@@ -1362,6 +1362,7 @@ namespace PogoLT.Lib
                 catch (Exception ex)
                 {
                     Log.Error("   - Encountered an exception while extracting the email body text");
+                    Helper.PrintExceptionToLog(ex, "Encountered an exception while extracting the email body text");
                 }
             }
 
