@@ -136,7 +136,7 @@ namespace PogoLITE.Lib
 
                 foreach (var attachment in messageInfo.Attachments)
                 {
-                    string fileName = attachment.FileName.ToLower();
+                    string fileName = (attachment.FileName ?? "").ToLower();
                     MessageAttachmentWrapper messageAttachmentWrapper = new MessageAttachmentWrapper();
                     if(fileName.Contains(".txt") ||
                         fileName.Contains(".json") ||
@@ -208,12 +208,12 @@ namespace PogoLITE.Lib
                             catch (Exception exx)
                             {
                                 Log.Error(" - Second attempt to download the email attachment failed");
-                                Log.Error("   - " + ex.GetType()?.ToString());
-                                Log.Error("   - " + ex.Message);
-                                if (ex.InnerException != null)
+                                Log.Error("   - " + exx.GetType()?.ToString());
+                                Log.Error("   - " + exx.Message);
+                                if (exx.InnerException != null)
                                 {
-                                    Log.Error("   - " + ex.InnerException.GetType()?.ToString());
-                                    Log.Error("   - " + ex.InnerException.Message);
+                                    Log.Error("   - " + exx.InnerException.GetType()?.ToString());
+                                    Log.Error("   - " + exx.InnerException.Message);
                                 }
 
                                 Log.Error("   ----------------------------------------------------------------------------------------------------");
@@ -295,12 +295,12 @@ namespace PogoLITE.Lib
                     catch(Exception ex)
                     {
                         Log.Error(" - Second attempt to download the email text body failed");
-                        Log.Error("   - " + e.GetType()?.ToString());
-                        Log.Error("   - " + e.Message);
-                        if (e.InnerException != null)
+                        Log.Error("   - " + ex.GetType()?.ToString());
+                        Log.Error("   - " + ex.Message);
+                        if (ex.InnerException != null)
                         {
-                            Log.Error("   - " + e.InnerException.GetType()?.ToString());
-                            Log.Error("   - " + e.InnerException.Message);
+                            Log.Error("   - " + ex.InnerException.GetType()?.ToString());
+                            Log.Error("   - " + ex.InnerException.Message);
                         }
                         
                         Log.Error("   ----------------------------------------------------------------------------------------------------");
