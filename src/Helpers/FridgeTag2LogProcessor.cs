@@ -58,8 +58,8 @@ namespace PogoLITE.Helpers
                     double lMissingFraction = 0;
                     int uAlarmTriggerTimeMins = 0;
                     int lAlarmTriggerTimeMins = 0;
-                    float maxTemp = 0;
-                    float minTemp = 0;
+                    float? maxTemp = null;
+                    float? minTemp = null;
                     if (r.LMinimumTemperature != null) {
                             try
                             {

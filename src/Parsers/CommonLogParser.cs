@@ -78,6 +78,10 @@ namespace PogoLITE.Parsers
                             }
                         }
                     }
+                    else
+                    {
+                        parsedReportsData.ReportData[parsedReportData.Serial].ReportMetaData = parsedReportData.ReportMetaData;
+                    }
 
                     if (parsedReportData.LoggerType.Contains("FT2"))
                     {   

@@ -303,13 +303,14 @@ namespace PogoLT.Processors
             try
             {
                 string s = Newtonsoft.Json.JsonConvert.SerializeObject(ar);
-                byte[] bs = Encoding.ASCII.GetBytes(s);
+                byte[] bs = Encoding.UTF8.GetBytes(s);
 
                 byte[] comp = Helper.CompressZipArchive(fileName, bs);
 
                 return comp;
-            } catch (Exception)
+            } catch (Exception e)
             {
+                Helper.PrintExceptionToLog(e, "Error building report '" + fileName + "'");
                 return null;
             }
         }

@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using PogoLITE.Helpers;
 using PogoLITE.Models;
-using PogoLITE.Models.Exceptions;
 using PogoLITE.Models.Parsing;
 using PogoLITE.Parsers;
 using PogoLITE.Processors;
@@ -85,7 +84,7 @@ namespace PogoLT.Processors
                     EmailBodyTextParser.Parse(prd, bodyText);
                 }
             }
-            catch (ParsingException e)
+            catch (Exception e)
             {
                 Log.Error(" - Report email {uid} failed to parse: {message}", uid, e.Message);
                 OverallReportStatsProcessor.AddTotalReportFailuresByUid(uid);
