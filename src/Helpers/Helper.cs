@@ -195,7 +195,7 @@ namespace PogoLITE.Helpers
         {
             string hostname = "accounts.google.com";
             bool returnValue = false;
-            Ping ping = new Ping();
+            using Ping ping = new Ping();
             try
             {
                 PingReply pingStatus = ping.Send(hostname, 3000);

@@ -1,7 +1,6 @@
 using System;
 using PogoLITE;
 using Serilog;
-using Serilog.Events;
 
 namespace PogoLITE.Helpers
 {
@@ -18,7 +17,6 @@ namespace PogoLITE.Helpers
                     .WriteTo.RollingFile(System.IO.Path.Combine(appDataPath, "log-{Date}.txt"),
                         outputTemplate: LOG_TEMPLATE,
                         fileSizeLimitBytes: 1073741824, retainedFileCountLimit:16)
-                    .WriteTo.Console(restrictedToMinimumLevel: LogEventLevel.Information, outputTemplate: "[{Timestamp:HH:mm:ss} {Level:u3}] {Message:lj}{NewLine}{Exception}")
                     .CreateLogger();
               
         }
